@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
 using System;
-using LormeRel.Ads;
 
 
 public class CheckSubscription : MonoBehaviour

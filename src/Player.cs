@@ -301,6 +301,7 @@ public class Player : GameplayEntity
 
 		protected override void Eaten(GameplayEntity gameplayEntity)
 		{
+			deaths++;
 			// EatTrigger2 is attached before base.Eaten and runs when the base class raises
 			// eatTrigger.
 			eatTrigger += EatTrigger2;

@@ -1,0 +1,20 @@
+// Stand-in for the engine's PointerEventData (Unity is not on this machine)
+namespace UnityEngine.EventSystems
+{
+    /// <summary>
+    /// A pointer (touch or mouse) event: the host makes one for each drag step or tap.
+    /// </summary>
+    public class PointerEventData
+    {
+        public PointerEventData(EventSystem eventSystem)
+        {
+            this.eventSystem = eventSystem;
+        }
+
+        // The event system the event belongs to; may be null.
+        public EventSystem eventSystem { get; }
+
+        // Screen position in pixels.
+        public Vector2 position { get; set; }
+    }
+}

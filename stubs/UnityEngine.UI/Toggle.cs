@@ -1,0 +1,38 @@
+// Stand-in for the engine's UI Toggle (Unity is not on this machine)
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
+
+        [SerializeField]
+        bool on;
+
+        // Setting a new value raises onValueChanged with it.
+        public bool isOn
+        {
+            get { return on; }
+            set
+            {
+                if (on == value)
+                {
+                    return;
+                }
+                on = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+
+        // A tap: flips it if the toggle is active and interactable.
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (IsActive() && IsInteractable())
+            {
+                isOn = !isOn;
+            }
+        }
+    }
+}
