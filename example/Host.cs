@@ -104,15 +104,14 @@ namespace Example
         }
 
         /// <summary>
-        /// A screen whose canvas group is not interactable or lets touches through takes no taps,
-        /// as on a device.
+        /// A screen whose canvas group lets touches through takes no taps, as on a device.
         /// </summary>
         static bool Reachable(GameObject go)
         {
             for (Transform t = go.transform; t != null; t = t.parent)
             {
                 CanvasGroup group = t.GetComponent<CanvasGroup>();
-                if (group != null && (!group.interactable || !group.blocksRaycasts))
+                if (group != null && !group.blocksRaycasts)
                 {
                     return false;
                 }
@@ -148,15 +147,16 @@ namespace Example
                 {
                     continue;
                 }
+                // Active, enabled and interactable (its screens' canvas groups included).
                 Button button = go.GetComponent<Button>();
-                if (button != null && button.IsActive() && button.interactable)
+                if (button != null && button.IsActive() && button.IsInteractable())
                 {
                     button.onClick.Invoke();
                     StandIn.Engine.Step();
                     return;
                 }
                 Toggle toggle = go.GetComponent<Toggle>();
-                if (toggle != null && toggle.isActiveAndEnabled && toggle.interactable)
+                if (toggle != null && toggle.IsActive() && toggle.IsInteractable())
                 {
                     toggle.isOn = !toggle.isOn;
                     StandIn.Engine.Step();

@@ -301,6 +301,8 @@ namespace Example
             effect.powerupType = type;
             effect.onEvent = new UnityEvent();
             effect.offEvent = new UnityEvent();
+            effect.onEvent.AddListener(particles.Play);
+            effect.offEvent.AddListener(particles.Stop);
             return Prefab(go);
         }
 
@@ -417,6 +419,7 @@ namespace Example
             // The page itself is the web view stand-in; this is the frame around it.
             GameObject background = Panel("WebviewBackground", canvas);
             background.AddComponent<Image>().color = Color.black;
+            Label("WebviewTitle", background.transform, "Special offer");
             webviewManager.webviewBackground = background;
             webviewManager.closeButton = ButtonObject("CloseButton", background.transform, "X", () => WebviewManager.instance.CloseWebview());
             webviewManager.closeButtonBack = Panel("CloseButtonBack", background.transform).GetComponent<RectTransform>();

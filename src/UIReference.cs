@@ -141,7 +141,7 @@ public class UIReference : MonoBehaviour
     /// </summary>
     public void UpdateRanking(List<GameplayManager.EntityData> entities)
     {
-        List<GameplayManager.EntityData> ordered = entities.OrderByDescending(e => e.entity.gameObject.activeSelf).ThenByDescending(e => e.entity.currentExp).ToList();
+        List<GameplayManager.EntityData> ordered = entities.OrderByDescending(e => e.entity.gameObject.activeSelf || GameplayManager.instance.gameMode != GameMode.Battle).ThenByDescending(e => e.entity.currentExp).ToList();
 
         for (int i = 0; i < ordered.Count; i++)
         {

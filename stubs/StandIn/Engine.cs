@@ -450,7 +450,7 @@ namespace StandIn
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            if (!owner.gameObject.activated)
+            if (!owner.gameObject.LiveActive)
             {
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
