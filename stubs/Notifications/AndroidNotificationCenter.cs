@@ -8,7 +8,7 @@ namespace Unity.Notifications.Android
 
     /// <summary>
     /// Keeps the registered channels and the pending notifications instead of handing them to a
-    /// device. The host can give the tap intent the app was opened with and deliver a pending one.
+    /// device. The host can give the tap intent the app was opened with.
     /// </summary>
     public static class AndroidNotificationCenter
     {
@@ -53,22 +53,6 @@ namespace Unity.Notifications.Android
         public static AndroidNotificationIntentData GetLastNotificationIntent()
         {
             return LastIntent;
-        }
-
-        // Host: the pending notification with this id arrives while the app runs.
-        public static void Deliver(int id)
-        {
-            AndroidNotificationIntentData data = Scheduled.Find(n => n.Id == id);
-            if (data == null)
-            {
-                return;
-            }
-
-            Scheduled.Remove(data);
-            if (OnNotificationReceived != null)
-            {
-                OnNotificationReceived(data);
-            }
         }
     }
 }

@@ -274,21 +274,13 @@ namespace LormeRel.AI
             }
         }
 
+        /// <summary>
+        /// Repeats the checks while overlapping, as Player does, so something that becomes edible
+        /// mid-contact is eaten.
+        /// </summary>
         void OnTriggerStay(Collider other)
         {
-            BuildingEntity entity = other.GetComponent<BuildingEntity>();
-            if (entity)
-            {
-                EatBuilding(entity);
-            }
-            else
-            {
-                GameplayEntity ent = other.GetComponent<GameplayEntity>();
-                if (ent)
-                {
-                    EatEntity(ent);
-                }
-            }
+            OnTriggerEnter(other);
         }
     }
 }
