@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using LormeRel.City;
 using LormeRel.Gameplay;
@@ -60,6 +61,16 @@ namespace LormeRel.AI
             if (targetBuilding == null || targetBuilding.eaten || FlatDistance(targetBuilding.transform.position) < botCollider.radius)
             {
                 BuildingEntity newTarget = BlockManager.instance.FindEatableBuilding(transform.position, currentLevel);
+                // The search covers only the nearest block; once that is eaten bare, the nearest
+                // block with something left is searched instead.
+                foreach (Block block in BlockManager.instance.cityBlocks.OrderBy(b => FlatDistance(b.transform.position)))
+                {
+                    if (newTarget != null)
+                    {
+                        break;
+                    }
+                    newTarget = block.FindEatableBuilding(transform.position, currentLevel);
+                }
                 ReleaseTarget();
                 targetBuilding = newTarget;
                 if (targetBuilding != null)
