@@ -258,7 +258,11 @@ namespace Game.Tests
             Assert.Equal("", prey.eatenBy);
             Assert.True(prey.active && prey.entityRenderers[0].enabled);
 
-            // A bot three levels up eats the player: the eaten screen, then a respawn.
+            // A bot three levels up eats the player: the eaten screen, then a respawn. The other
+            // bots leave first, and a meal already under way ends.
+            f.Scene.bots.Where(b => b != hunter).ToList().ForEach(b => b.gameObject.SetActive(false));
+            f.Run("wait 6");
+            int deaths = player.deaths;
             for (int i = 0; i < 4; i++)
             {
                 hunter.SizeBoost();
@@ -266,7 +270,7 @@ namespace Game.Tests
             hunter.transform.position = player.transform.position;
             f.Run("wait 4");
             Assert.Equal(hunter.entityName + " ate you!", f.Text("EatenByText"));
-            Assert.Equal(1, player.deaths);
+            Assert.Equal(deaths + 1, player.deaths);
             Assert.False(player.entityRenderers[0].enabled);
             hunter.transform.position = new Vector3(100f, 0f, 100f);
             f.Run("wait 5");

@@ -282,15 +282,21 @@ namespace Game.Tests
             f.Play("Classic");
             f.Run("wait 0.1");
             Assert.Equal(16, StandIn.Engine.SceneObjects.Count(go => go.GetComponent<Block>() != null));
+            Bot bot = f.Scene.bots.First(b => b.active);
+            bot.transform.position = new Vector3(-100f, 0f, 100f);
+            f.Run("wait 0.1");
+            Assert.True(bot.transform.position.x >= -25f + 0.75f && bot.transform.position.z <= 15f - 0.75f);
+            // With every block but the farthest eaten bare, the bot still finds its way there.
+            Block far = city.cityBlocks.OrderBy(b => Vector3.Distance(b.transform.position, bot.transform.position)).Last();
+            city.cityBlocks.Where(b => b != far).SelectMany(b => b.GetComponentsInChildren<BuildingEntity>()).ToList().ForEach(b => b.eaten = true);
+            float farDistance = Vector3.Distance(bot.transform.position, far.transform.position);
+            f.Run("wait 2");
+            Assert.True(Vector3.Distance(bot.transform.position, far.transform.position) < farDistance - 1f);
             Player player = f.Scene.player;
             player.InvincibilityBoost(100f);
             f.Run("drag 100 0", "wait 6", "drag 100 -100", "wait 6", "release");
             Assert.Equal(15f - 0.75f, player.transform.position.x, 3);
             Assert.Equal(-25f + 0.75f, player.transform.position.z, 3);
-            Bot bot = f.Scene.bots.First(b => b.active);
-            bot.transform.position = new Vector3(-100f, 0f, 100f);
-            f.Run("wait 0.1");
-            Assert.True(bot.transform.position.x >= -25f + 0.75f && bot.transform.position.z <= 15f - 0.75f);
         }
 
         [Fact]
