@@ -26,7 +26,7 @@ namespace StandIn
         public static int ScreenWidth = 1080;
         public static int ScreenHeight = 1920;
 
-        // Where Debug.Log, LogError and LogWarning write.
+        // Where Debug.Log and LogError write.
         public static TextWriter Log = Console.Out;
 
         internal static List<GameObject> objects = new List<GameObject>();

@@ -20,7 +20,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Engine.Log.WriteLine(message);
-        public static void LogWarning(object message) => Engine.Log.WriteLine("Warning: " + message);
         public static void LogError(object message) => Engine.Log.WriteLine("Error: " + message);
         public static void LogException(Exception exception) => Engine.Log.WriteLine("Exception: " + exception);
     }
@@ -85,10 +84,9 @@ namespace UnityEngine
     /// </summary>
     public static class JsonUtility
     {
-        static readonly JsonSerializerOptions plain = Options(false);
-        static readonly JsonSerializerOptions pretty = Options(true);
+        static readonly JsonSerializerOptions options = Options();
 
-        static JsonSerializerOptions Options(bool indented)
+        static JsonSerializerOptions Options()
         {
             var resolver = new DefaultJsonTypeInfoResolver();
             resolver.Modifiers.Add(info =>
@@ -104,35 +102,14 @@ namespace UnityEngine
                     }
                 }
             });
-            return new JsonSerializerOptions { IncludeFields = true, WriteIndented = indented, TypeInfoResolver = resolver };
+            return new JsonSerializerOptions { IncludeFields = true, TypeInfoResolver = resolver };
         }
 
-        public static string ToJson(object obj) => ToJson(obj, false);
-
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj)
         {
-            return obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? pretty : plain);
+            return obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), options);
         }
 
-        public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, plain);
-
-        public static object FromJson(string json, Type type) => JsonSerializer.Deserialize(json, type, plain);
-
-        // Sets the fields named in the json and leaves the others as they are.
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            object read = JsonSerializer.Deserialize(json, objectToOverwrite.GetType(), plain);
-            using (JsonDocument doc = JsonDocument.Parse(json))
-            {
-                foreach (JsonProperty p in doc.RootElement.EnumerateObject())
-                {
-                    FieldInfo f = objectToOverwrite.GetType().GetField(p.Name, BindingFlags.Instance | BindingFlags.Public);
-                    if (f != null)
-                    {
-                        f.SetValue(objectToOverwrite, f.GetValue(read));
-                    }
-                }
-            }
-        }
+        public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, options);
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the engine's Transform and RectTransform (Unity is not on this machine)
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using StandIn;
 
@@ -15,7 +14,7 @@ namespace UnityEngine
     /// <summary>
     /// Position, rotation and scale relative to the parent; world values are composed up the hierarchy.
     /// </summary>
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         Vector3 localPositionValue = Vector3.zero;
         Quaternion localRotationValue = Quaternion.identity;
@@ -77,14 +76,6 @@ namespace UnityEngine
             get => parentTransform;
             set => SetParent(value, true);
         }
-
-        public int childCount => children.Count;
-
-        public Transform GetChild(int index) => children[index];
-
-        public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
-
-        public void SetParent(Transform p) => SetParent(p, true);
 
         // worldPositionStays keeps the world pose; false keeps the local values.
         public void SetParent(Transform p, bool worldPositionStays)

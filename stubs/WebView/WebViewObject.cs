@@ -17,7 +17,6 @@ public class WebViewObject : MonoBehaviour
     public string Url { get; private set; }
     public bool Visible { get; private set; }
     public (int left, int top, int right, int bottom) Margins { get; private set; }
-    public readonly List<string> EvaluatedJS = new List<string>();
 
     // The JS-call callback, the user agent and the plugin options have no use without a page.
     public void Init(Action<string> cb = null, bool transparent = false, string ua = "", Action<string> err = null,
@@ -65,7 +64,6 @@ public class WebViewObject : MonoBehaviour
 
     public void EvaluateJS(string js)
     {
-        EvaluatedJS.Add(js);
         Debug.Log("WebView EvaluateJS: " + js);
     }
 }
