@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Unity.Notifications.Android;
 
 namespace Example
 {
@@ -19,6 +20,12 @@ namespace Example
 
             for (int i = 0; i < args.Length; i++)
             {
+                if (args[i] == "--notification-tap")
+                {
+                    // Opened as if from a tapped notification: the device holds its intent.
+                    AndroidNotificationCenter.LastIntent = new AndroidNotificationIntentData(1, "1", new AndroidNotification { Title = "Gulp" });
+                    continue;
+                }
                 if (i + 1 >= args.Length)
                 {
                     Console.Error.WriteLine("missing value for " + args[i]);

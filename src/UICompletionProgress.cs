@@ -136,10 +136,9 @@ public class UICompletionProgress : MonoBehaviour
 
         starRewardText.text = "+" + starController.walletCount;
         starImage.CrossFadeAlpha(1, 0.1f, true);
-        rewardEvent.Invoke();
-
         //You MUST use this method to set the double stars!
         doubleStars.SetDoubleStar(starController.starCount, starController.walletCount, starController.overrideLocation);
+        rewardEvent.Invoke();
 
 
     }

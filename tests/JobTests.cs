@@ -224,11 +224,19 @@ namespace Game.Tests
             Assert.Equal(completion, Save.GetHighScore(), 3);
             f.Run("wait 5");
             Assert.Equal(string.Format("{0:0%}", completion / 100f), f.Text("ProgressPercent"));
-            Assert.Equal("+" + Save.GetCurrentStars(), f.Text("SoloStarReward"));
+            int reward = Save.GetCurrentStars();
+            Assert.Equal("+" + reward, f.Text("SoloStarReward"));
+            f.Run("tap DoubleStarsButton", "wait 3");
+            Assert.Equal((2 * reward).ToString(), f.Text("StarCount"));
+            Assert.Contains("\"currentStars\":" + 2 * reward + ",", File.ReadAllText(Path.Combine(f.DataDir, "save.json")));
 
+            // A second round standing still scores lower; the best is kept.
             f.Run("tap MenuButton", "wait 0.5");
             f.Play("Solo");
             Assert.Equal("Best: " + (int)completion + "%", f.Text("KillsText"));
+            f.WaitFor(AppState.GameSummarySolo, 20);
+            Assert.True(f.Scene.gameplayManager.GetSoloCompletion() < completion);
+            Assert.Equal(completion, Save.GetHighScore(), 3);
         }
 
         [Fact]
@@ -257,6 +265,9 @@ namespace Game.Tests
             f.Run("wait 5");
             Assert.Equal("", prey.eatenBy);
             Assert.True(prey.active && prey.entityRenderers[0].enabled);
+            f.Run("wait 0.1");
+            // Every bot in play, the one back from being eaten too, has its arrow.
+            Assert.Equal(f.Scene.bots.Count(b => b.eatenBy == "" && b.gameObject.activeSelf), f.Scene.gameplayManager.uiPointers.Count(p => p.inUse));
 
             // A bot three levels up eats the player: the eaten screen, then a respawn. The other
             // bots leave first, and a meal already under way ends.

@@ -80,9 +80,10 @@ class Program
     {
         string name = request.QueryString["username"] ?? "";
         bool subscribed = File.Exists(subscribersFile)
-            && Array.Exists(File.ReadAllLines(subscribersFile), line => line.Trim() == name);
+            && Array.Exists(File.ReadAllLines(subscribersFile), line => line.Trim() != "" && line.Trim() == name);
         Console.WriteLine("subscription " + name + ": " + subscribed);
-        return new { username = name, isSubscribed = subscribed };
+        // The game reads the first "isSubscribed" in the text, so it comes before the echoed name.
+        return new { isSubscribed = subscribed, username = name };
     }
 
     // The country of the caller's address from the range table.

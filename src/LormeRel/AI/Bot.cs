@@ -185,6 +185,7 @@ namespace LormeRel.AI
             List<Transform> spawnPoints = BlockManager.instance.spawnPoints;
             transform.position = spawnPoints[Random.Range(0, spawnPoints.Count)].position;
             Respawn();
+            GameplayManager.instance.AssignPointers(this);
         }
 
         #region Overwrite Methods
