@@ -382,7 +382,7 @@ namespace StandIn
             {
                 if (c is Transform)
                 {
-                    Debug.LogError("Destroying the Transform component is not allowed.");
+                    Debug.LogError("A Transform goes only with its GameObject: destroy that instead.");
                     return;
                 }
                 if (c is MonoBehaviour b)
@@ -426,7 +426,7 @@ namespace StandIn
             MethodInfo method = FindMethod(owner.GetType(), name, 0);
             if (method == null)
             {
-                Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + name + " couldn't be called.");
+                Debug.LogError("Invoke: " + owner.GetType().Name + " has no method " + name + ".");
                 return;
             }
             invokes.Add(new Invocation { owner = owner, method = method, due = time + delay });
@@ -452,7 +452,7 @@ namespace StandIn
         {
             if (!owner.gameObject.LiveActive)
             {
-                Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
+                Debug.LogError("StartCoroutine on " + owner.name + ", which is not active in the hierarchy: not started.");
                 return null;
             }
             var c = new Coroutine { owner = owner, routine = routine };

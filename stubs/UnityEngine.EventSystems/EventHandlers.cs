@@ -15,9 +15,4 @@ namespace UnityEngine.EventSystems
     {
         void OnEndDrag(PointerEventData eventData);
     }
-
-    public interface IPointerClickHandler
-    {
-        void OnPointerClick(PointerEventData eventData);
-    }
 }

@@ -2,23 +2,9 @@
 namespace UnityEngine.EventSystems
 {
     /// <summary>
-    /// The scene's event system: the last one enabled is current; null when the scene has none.
+    /// The scene's event system, which a pointer event is made for.
     /// </summary>
     public class EventSystem : UIBehaviour
     {
-        public static EventSystem current { get; set; }
-
-        void OnEnable()
-        {
-            current = this;
-        }
-
-        void OnDisable()
-        {
-            if (current == this)
-            {
-                current = null;
-            }
-        }
     }
 }

@@ -6,13 +6,10 @@ namespace UnityEngine.EventSystems
     /// </summary>
     public class PointerEventData
     {
+        // Nothing here reads the event system.
         public PointerEventData(EventSystem eventSystem)
         {
-            this.eventSystem = eventSystem;
         }
-
-        // The event system the event belongs to; may be null.
-        public EventSystem eventSystem { get; }
 
         // Screen position in pixels.
         public Vector2 position { get; set; }

@@ -35,7 +35,7 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            UnityWebRequestAsyncOperation operation = new UnityWebRequestAsyncOperation(this);
+            UnityWebRequestAsyncOperation operation = new UnityWebRequestAsyncOperation();
             running = Fetch();
             operation.Begin(running);
             return operation;

@@ -4,11 +4,5 @@ namespace UnityEngine.Networking
     // Yielded by a coroutine, it resumes it once the request is done.
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        internal UnityWebRequestAsyncOperation(UnityWebRequest webRequest)
-        {
-            this.webRequest = webRequest;
-        }
-
-        public UnityWebRequest webRequest { get; }
     }
 }

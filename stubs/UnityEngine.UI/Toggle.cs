@@ -1,10 +1,9 @@
 // Stand-in for the engine's UI Toggle (Unity is not on this machine)
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Toggle : Selectable, IPointerClickHandler
+    public class Toggle : Selectable
     {
         public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
 
@@ -23,15 +22,6 @@ namespace UnityEngine.UI
                 }
                 on = value;
                 onValueChanged.Invoke(value);
-            }
-        }
-
-        // A tap: flips it if the toggle is active and interactable.
-        public void OnPointerClick(PointerEventData eventData)
-        {
-            if (IsActive() && IsInteractable())
-            {
-                isOn = !isOn;
             }
         }
     }

@@ -30,10 +30,6 @@ namespace UnityEngine
     {
         public readonly float height;
 
-        public SpaceAttribute() : this(8f)
-        {
-        }
-
         public SpaceAttribute(float height)
         {
             this.height = height;
@@ -68,19 +64,11 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0;
-        public Type m_Type1;
-        public Type m_Type2;
+        public readonly Type needed;
 
-        public RequireComponent(Type requiredComponent)
+        public RequireComponent(Type needed)
         {
-            m_Type0 = requiredComponent;
-        }
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2)
-        {
-            m_Type0 = requiredComponent;
-            m_Type1 = requiredComponent2;
+            this.needed = needed;
         }
     }
 

@@ -194,27 +194,12 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Plays nothing: keeps the clip and whether it was told to play.
+    /// Plays nothing: there is no sound device here.
     /// </summary>
     public class AudioSource : Behaviour
     {
-        public AudioClip clip;
-
-        public bool isPlaying { get; private set; }
-
-        public void Play()
-        {
-            isPlaying = clip != null;
-        }
-
         public void PlayOneShot(AudioClip oneShot)
         {
-            isPlaying = oneShot != null;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
         }
     }
 }

@@ -38,7 +38,6 @@ namespace UnityEngine
 
         public override bool Equals(object other) => other is Object o ? this == o : other == null && !this;
         public override int GetHashCode() => RuntimeHelpers.GetHashCode(this);
-        public override string ToString() => name + " (" + GetType().FullName + ")";
 
         // Gone at the end of the frame.
         public static void Destroy(Object obj)
@@ -56,8 +55,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent);
-        public static Object Instantiate(Object original) => Clone(original, null);
-        public static Object Instantiate(Object original, Transform parent) => Clone(original, parent);
 
         /// <summary>
         /// Copies a GameObject (or a component's GameObject) with its children and their components;
@@ -67,7 +64,7 @@ namespace UnityEngine
         {
             if (!original)
             {
-                throw new ArgumentException("The Object you want to instantiate is null.");
+                throw new ArgumentException("Instantiate was given nothing to copy.");
             }
             GameObject source = original is Component c ? c.gameObject : original as GameObject;
             if (source == null)

@@ -2,7 +2,6 @@
 using System;
 using System.IO;
 using System.Net.Http;
-using System.Text;
 using System.Threading.Tasks;
 using UnityEngine.Networking;
 
@@ -26,13 +25,11 @@ namespace UnityEngine
         }
 
         public string url { get; }
-        public string error { get; private set; }
         public bool isDone => fetch.IsCompleted;
         public override bool keepWaiting => !fetch.IsCompleted;
 
         // Empty until done, and on failure.
         public byte[] bytes => isDone ? result : new byte[0];
-        public string text => Encoding.UTF8.GetString(bytes);
 
         async Task Fetch()
         {
@@ -42,10 +39,9 @@ namespace UnityEngine
                 {
                     using (HttpResponseMessage response = await UnityWebRequest.client.GetAsync(url))
                     {
-                        result = await response.Content.ReadAsByteArrayAsync();
-                        if (!response.IsSuccessStatusCode)
+                        if (response.IsSuccessStatusCode)
                         {
-                            error = (int)response.StatusCode + " " + response.ReasonPhrase;
+                            result = await response.Content.ReadAsByteArrayAsync();
                         }
                     }
                 }
@@ -55,9 +51,9 @@ namespace UnityEngine
                     result = await File.ReadAllBytesAsync(path);
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                error = e.Message;
+                // A failed fetch leaves the bytes empty.
             }
         }
     }

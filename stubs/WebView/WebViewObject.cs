@@ -1,6 +1,5 @@
 // Stand-in for the web view plugin's WebViewObject (a renderer; not on this machine)
 using System;
-using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 
@@ -15,8 +14,6 @@ public class WebViewObject : MonoBehaviour
 
     // Readable by the host and tests.
     public string Url { get; private set; }
-    public bool Visible { get; private set; }
-    public (int left, int top, int right, int bottom) Margins { get; private set; }
 
     // The JS-call callback, the user agent and the plugin options have no use without a page.
     public void Init(Action<string> cb = null, bool transparent = false, string ua = "", Action<string> err = null,
@@ -27,14 +24,13 @@ public class WebViewObject : MonoBehaviour
         onStarted = started;
     }
 
+    // Nothing is drawn, so where and whether it shows is not kept.
     public void SetMargins(int left, int top, int right, int bottom)
     {
-        Margins = (left, top, right, bottom);
     }
 
     public void SetVisibility(bool v)
     {
-        Visible = v;
     }
 
     public void LoadURL(string url)
