@@ -79,8 +79,9 @@ class Program
     static object Subscription(HttpListenerRequest request)
     {
         string name = request.QueryString["username"] ?? "";
-        bool subscribed = File.Exists(subscribersFile)
-            && Array.Exists(File.ReadAllLines(subscribersFile), line => line.Trim() != "" && line.Trim() == name);
+        // A blank line names nobody, so the empty name is never subscribed.
+        bool subscribed = name != "" && File.Exists(subscribersFile)
+            && Array.Exists(File.ReadAllLines(subscribersFile), line => line.Trim() == name);
         Console.WriteLine("subscription " + name + ": " + subscribed);
         // The game reads the first "isSubscribed" in the text, so it comes before the echoed name.
         return new { isSubscribed = subscribed, username = name };
