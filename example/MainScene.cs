@@ -449,8 +449,6 @@ namespace Example
             starBurst.starPrefab = Prefab(star);
 
             GameObject menu = Screen("MenuScreen", AppState.MainMenu);
-            Label("Title", menu.transform, "GULP");
-
             GameObject logo = Panel("Logo", menu.transform);
             logo.AddComponent<Animator>();
             logo.AddComponent<StateAnimation>().transitionStates = new List<AppState> { AppState.MainMenu };

@@ -23,7 +23,7 @@ namespace Example
                 if (args[i] == "--notification-tap")
                 {
                     // Opened as if from a tapped notification: the device holds its intent.
-                    AndroidNotificationCenter.LastIntent = new AndroidNotificationIntentData(1, "1", new AndroidNotification { Title = "Gulp" });
+                    AndroidNotificationCenter.LastIntent = new AndroidNotificationIntentData(1, "1", new AndroidNotification());
                     continue;
                 }
                 if (i + 1 >= args.Length)

@@ -24,18 +24,18 @@ namespace Game.Tests
             using SceneFixture f = new SceneFixture();
             Animator logo = SceneFixture.Find<Animator>("Logo");
             Assert.Equal(AppState.MainMenu, f.State);
-            Assert.Equal("GULP", f.Text("Title"));
+            Assert.Equal("1", f.Text("SummonerLevelText"));
 
             f.Run("tap StoreButton", "wait 0.5");
             Assert.Equal(AppState.SkinStore, f.State);
             Assert.Equal("Skins", f.Text("StoreTitle"));
-            Assert.Null(f.Text("Title"));
+            Assert.Null(f.Text("SummonerLevelText"));
             Assert.False(logo.GetBool("play"));
 
             f.Run("tap BackButton", "wait 0.5");
             Assert.Equal(AppState.MainMenu, f.State);
             Assert.Null(f.Text("StoreTitle"));
-            Assert.Equal("GULP", f.Text("Title"));
+            Assert.Equal("1", f.Text("SummonerLevelText"));
             Assert.True(logo.GetBool("play"));
 
             f.Run("tap PlayButton", "wait 0.5");
