@@ -86,7 +86,7 @@ namespace Example
             GameObject panel = Child(canvas, "FadePanel", true);
             panel.AddComponent<CanvasGroup>();
             UIFadeCanvas fade = panel.AddComponent<UIFadeCanvas>();
-            fade.transitionSpeed = 0.1f;
+            fade.transitionSpeed = 10f;
             fade.delayStart = 0.5f;
             Label(panel, "Faded panel");
             MakeButton(canvas, "FadeInButton", "Fade in", fade.FadeInCanvas);

@@ -850,7 +850,7 @@ namespace Example
             go.AddComponent<CanvasGroup>();
             UITransition transition = go.AddComponent<UITransition>();
             transition.transitionStates = new List<AppState>(states);
-            transition.transitionSpeed = 2f;
+            transition.transitionSpeed = 100f;
             return go;
         }
 

@@ -20,6 +20,13 @@ public class ExampleClassUsingStates : MonoBehaviour
 		StateManager.UpdateStateEnter += OnStateEnter;
 		StateManager.UpdateStateExit += OnStateExit;
 	}
+
+	void OnDestroy ()
+	{
+		StateManager.GetState -= MyState;
+		StateManager.UpdateStateEnter -= OnStateEnter;
+		StateManager.UpdateStateExit -= OnStateExit;
+	}
 	
 	//Get the State of the GameObject
 	AppState MyState()

@@ -31,6 +31,13 @@ public class StateAnimation : MonoBehaviour
 		StateManager.UpdateStateExit += OnStateExit;
 	}
 
+	void OnDestroy ()
+	{
+		StateManager.GetStates -= MyStates;
+		StateManager.UpdateStateEnter -= OnStateEnter;
+		StateManager.UpdateStateExit -= OnStateExit;
+	}
+
 	List<AppState> MyStates()
 	{
 		return transitionStates;

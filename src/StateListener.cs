@@ -17,11 +17,17 @@ public class StateListener : MonoBehaviour
     //We subscribe to the StateChange Delegate
     private void Start()
     {
-        // Subscribed in Start and never removed, so the listener stays registered with
-        // StateManager after it is destroyed.
+        // Subscribed in Start and removed in OnDestroy.
         StateManager.GetStates += MyStates;
         StateManager.UpdateStateEnter += OnStateEnter;
         StateManager.UpdateStateExit += OnStateExit;
+    }
+
+    private void OnDestroy()
+    {
+        StateManager.GetStates -= MyStates;
+        StateManager.UpdateStateEnter -= OnStateEnter;
+        StateManager.UpdateStateExit -= OnStateExit;
     }
 
     //This restates what the listener wants to use

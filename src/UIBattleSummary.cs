@@ -92,9 +92,9 @@ public class UIBattleSummary : MonoBehaviour
         audioController.repeatTime = stars;
 
 
-        // Above 15 the animated stars and sounds are capped at 18, while the wallet still gets the
+        // Above 18 the animated stars and sounds are capped at 18, while the wallet still gets the
         // full amount, e.g. 30 stars gives 18 animated and 30 to the wallet.
-        if (stars > 15)
+        if (stars > 18)
         {
             starController.starCount = 18;
             audioController.repeatTime = 18;

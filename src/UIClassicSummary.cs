@@ -96,7 +96,7 @@ public class UIClassicSummary : MonoBehaviour
 
         // The same cap as the battle summary: at most 18 animated stars and sounds, while the
         // wallet keeps the full reward.
-        if (stars > 15)
+        if (stars > 18)
         {
             starController.starCount = 18;
             audioController.repeatTime = 18;

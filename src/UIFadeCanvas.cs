@@ -40,9 +40,8 @@ public class UIFadeCanvas : MonoBehaviour
         transitionTime = 0f;
         while (myCanvas.alpha > 0)
         {
-            // The time step adds the scaled speed to the frame time, so the fade runs faster at
-            // low frame rates and still moves with a speed of 0.
-            transitionTime += transitionSpeed + Time.deltaTime;
+            // The scaled speed is the share of the fade done per second, whatever the frame rate.
+            transitionTime += transitionSpeed * Time.deltaTime;
             myCanvas.alpha = Mathf.Lerp(1f, 0f, transitionTime);
             yield return new WaitForEndOfFrame();
         }
@@ -59,7 +58,7 @@ public class UIFadeCanvas : MonoBehaviour
         transitionTime = 0f;
         while (myCanvas.alpha < 1)
         {
-            transitionTime += transitionSpeed + Time.deltaTime;
+            transitionTime += transitionSpeed * Time.deltaTime;
             myCanvas.alpha = Mathf.Lerp(0f, 1f, transitionTime);
             yield return new WaitForEndOfFrame();
         }

@@ -61,9 +61,9 @@ public class UIStarWallet : MonoBehaviour
 				bonusIncrement = 99;
 			}
 		}
-		// The base is the number on screen, so the total must already be shown for the sum to be
-		// right.
-		starCount = int.Parse(textStarCount.text);
+		// The base is the saved total, so a credit that arrives while an earlier one is still
+		// counting up adds to the whole of it, and the earlier count stops at once.
+		starCount = SaveManager.instance.GetCurrentStars();
 		newCredit += starCount;
 		StartCoroutine(LaunchTextMechanics(newCredit, bonusIncrement));
 		// The new total is saved at once, while the text keeps counting up to it.

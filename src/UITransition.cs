@@ -42,10 +42,17 @@ public class UITransition : MonoBehaviour
         myCanvas.blocksRaycasts = false;
 
         // StateManager asks for and notifies these lists through these events, so this object must
-        // exist before any state change it has to see.
+        // exist before any state change it has to see; OnDestroy lets go of them.
         StateManager.GetStates += MyStates;
         StateManager.UpdateStateEnter += OnStateEnter;
         StateManager.UpdateStateExit += OnStateExit;
+    }
+
+    private void OnDestroy()
+    {
+        StateManager.GetStates -= MyStates;
+        StateManager.UpdateStateEnter -= OnStateEnter;
+        StateManager.UpdateStateExit -= OnStateExit;
     }
 
     private List<AppState> MyStates()
@@ -125,8 +132,8 @@ public class UITransition : MonoBehaviour
         yield return new WaitForSeconds(delayStart);
         while (myCanvas.alpha < 1)
         {
-            // Each frame adds transitionSpeed plus deltaTime, so a higher speed shortens the fade.
-            transitionTime += transitionSpeed + Time.deltaTime;
+            // transitionSpeed is the share of the fade done each second.
+            transitionTime += transitionSpeed * Time.deltaTime;
             myCanvas.alpha = Mathf.Lerp(0, 1, transitionTime);
             yield return new WaitForEndOfFrame();
         }
@@ -137,6 +144,8 @@ public class UITransition : MonoBehaviour
     // HIDE
     public void FadeCanvasOUT()
     {
+        // A fade-in still waiting out its delay is dropped, so the hidden screen stays hidden.
+        StopAllCoroutines();
         transitionTime = 0;
         myCanvas.interactable = false;
         myCanvas.blocksRaycasts = false;
@@ -159,7 +168,7 @@ public class UITransition : MonoBehaviour
     {
         while (myCanvas.alpha > 0)
         {
-            transitionTime += transitionSpeed + Time.deltaTime;
+            transitionTime += transitionSpeed * Time.deltaTime;
             myCanvas.alpha = Mathf.Lerp(1, 0, transitionTime);
             yield return new WaitForEndOfFrame();
         }

@@ -104,6 +104,8 @@ public class WebviewManager : MonoBehaviour {
     
     IEnumerator WebView(string placementName)
     {
+        // One frame first, so the caller has stored this coroutine in loading before it is cleared.
+        yield return null;
         CustomAdRegion.CustomAd customAds = new CustomAdRegion.CustomAd();
         string customURL = "";
 
@@ -128,6 +130,7 @@ public class WebviewManager : MonoBehaviour {
             }
 
             webviewBackground.SetActive(false);
+            loading = null;
             yield break;
         }
 

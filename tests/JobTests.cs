@@ -43,6 +43,20 @@ namespace Game.Tests
             f.Run("tap BackButton", "wait 0.5");
             Assert.Equal(AppState.MainMenu, f.State);
             Assert.Null(f.Text("LobbyTitle"));
+
+            // Left again during its fade-in delay, a screen stays hidden.
+            SceneFixture.Find<UITransition>("StoreScreen").delayStart = 0.5f;
+            f.Run("tap StoreButton");
+            StateManager.instance.ChangeState(AppState.MainMenu);
+            f.Run("wait 1");
+            Assert.Null(f.Text("StoreTitle"));
+
+            // Destroyed screens, animations and listeners are let go by the state events.
+            Object.Destroy(logo.gameObject);
+            Object.Destroy(SceneFixture.Find<UITransition>("StoreScreen").gameObject);
+            Object.Destroy(SceneFixture.Find<StateListener>("MainMenuLogic").gameObject);
+            f.Run("tap PlayButton", "wait 0.5");
+            Assert.DoesNotContain(SceneFixture.StateHandlers(), d => d.Target is Object o && !o);
         }
 
         [Fact]
@@ -169,13 +183,21 @@ namespace Game.Tests
             Assert.Equal(stars, Save.GetCurrentStars());
             Assert.Equal(stars.ToString(), f.Text("StarCount"));
             Assert.Equal(1, Save.GetSessionCount());
+
+            // A credit that comes while another still counts up adds to the whole total.
+            f.Scene.wallet.IncrementCounter(500);
+            f.Run("wait 0.5");
+            f.Scene.wallet.IncrementCounter(500);
+            f.Run("wait 4");
+            Assert.Equal(stars + 1000, Save.GetCurrentStars());
+            Assert.Equal((stars + 1000).ToString(), f.Text("StarCount"));
         }
         [Fact]
         public void ABattleRoundPutsBotsOutOneByOneUntilVictory()
         {
             using SceneFixture f = new SceneFixture();
             Player player = f.Scene.player;
-            // A dino eater swallows at once (a gulpie one holds its prey until its next bite).
+            // A dino eater swallows at once (a gulpie one holds its prey through its eat animation).
             f.Run("tap StoreButton", "wait 0.5", "tap GreenSkin", "tap BackButton", "wait 0.5");
             f.Play("Battle");
             Assert.Equal("Players left: 7", f.Text("KillsText"));
@@ -260,9 +282,12 @@ namespace Game.Tests
             player.transform.position = prey.transform.position;
             f.Run("wait 0.1");
             Assert.Equal("You", prey.eatenBy);
-            f.Run("drag 100 0", "wait 3", "release");
+            // The gulpie player swallows it when its eat animation ends, with no building to bite.
+            f.Run("wait 1.5");
             Assert.False(prey.entityRenderers[0].enabled);
-            f.Run("wait 5");
+            // Out of the other bots' reach, so its return is seen.
+            prey.canBeEaten = false;
+            f.Run("drag 100 0", "wait 3", "release", "wait 1.6");
             Assert.Equal("", prey.eatenBy);
             Assert.True(prey.active && prey.entityRenderers[0].enabled);
             f.Run("wait 0.1");
@@ -424,6 +449,7 @@ namespace Game.Tests
             Assert.False(f.Scene.webviewManager.webviewBackground.activeSelf);
             Assert.Contains(AppsFlyer.Events, e => e.values["placement"] == "offer" && e.values["country"] == "PT");
             Assert.Contains("\"isSubscribed\":true", File.ReadAllText(Path.Combine(f.DataDir, "save.json")));
+            Assert.Contains("Starting webview", f.Run("tap OfferButton", "wait 0.1"));
         }
 
         [Fact]
@@ -436,7 +462,11 @@ namespace Game.Tests
             f.Run("click 1030 50");
             Assert.True(bodies[1].activeSelf && !bodies[0].activeSelf);
 
-            f.Run("tap SetFloatButton", "tap SetIntButton", "tap SetBoolButton", "tap SetTriggerButton", "tap SwapVisibilityButton");
+            // On a device whose numbers take a decimal comma too.
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            f.Run("tap SetFloatButton");
+            System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+            f.Run("tap SetIntButton", "tap SetBoolButton", "tap SetTriggerButton", "tap SwapVisibilityButton");
             Animator animator = bodies[2].GetComponent<Animator>();
             Assert.Equal(0.5f, animator.GetFloat("Motion"));
             Assert.Equal(2, animator.GetInteger("Level"));
@@ -465,6 +495,13 @@ namespace Game.Tests
             Assert.Equal(AppState.GameLobby, f.State);
             f.Run("tap StateChangeButton");
             Assert.Equal(AppState.SkinStore, f.State);
+
+            // Once destroyed, the state example hears no more changes.
+            Object.Destroy(SceneFixture.Find<Transform>("ExampleClassUsingStates").gameObject);
+            f.Run("wait 0.1");
+            int logged = f.Output.ToString().Length;
+            StateManager.instance.ChangeState(AppState.MainMenu);
+            Assert.DoesNotContain("Enter State", f.Output.ToString().Substring(logged));
         }
     }
 }

@@ -123,6 +123,22 @@ namespace Game.Tests
             player.InvincibilityBoost(10f);
             SceneFixture.Call(hunter, "EatEntity", player);
             Assert.Equal("", player.eatenBy);
+
+            // A building whose eater is eaten mid-meal is hidden; after its respawn the same eater
+            // holds it again, and it does not vanish at once.
+            f.Run("wait 3");
+            player.canBeEaten = true;
+            BuildingEntity next = Buildings(f, 1)[0];
+            SceneFixture.Call(player, "EatBuilding", next);
+            SceneFixture.Call(hunter, "EatEntity", player);
+            f.Run("wait 0.1");
+            Assert.False(next.meshRenderers[0].enabled);
+            f.Run("wait 8");
+            Assert.True(player.active);
+            SceneFixture.Call(next, "Respawn");
+            SceneFixture.Call(player, "EatBuilding", next);
+            f.Run("wait 0.1");
+            Assert.True(next.meshRenderers[0].enabled);
         }
 
         [Fact]
@@ -186,9 +202,9 @@ namespace Game.Tests
                 Assert.Equal(suffixes[rank - 1], summary.playerRank.text);
                 Assert.Equal("+ " + game.rewardLevels[rank - 1], summary.starCount.text);
                 Assert.True(summary.playerRankingControllers[rank - 1].highlight.activeSelf);
-                // Above 15 stars, 18 fly and the wallet gets them all.
+                // At most 18 stars fly and the wallet gets them all.
                 int reward = game.rewardLevels[rank - 1];
-                Assert.Equal((reward > 15 ? 18 : reward, reward), (stars.starCount, stars.walletCount));
+                Assert.Equal((System.Math.Min(reward, 18), reward), (stars.starCount, stars.walletCount));
                 summary.ResetRanking();
             }
 
@@ -269,6 +285,14 @@ namespace Game.Tests
             Assert.Same(block, city.FindClosestBlock(centre));
             Assert.NotSame(block, city.FindNextClosestBlock(centre, block));
             Assert.Contains(city.FindEatableBuilding(centre, 2), block.buildingsLvl2);
+            // A level-8 building is sorted into its list, counted and found.
+            BuildingEntity tower = new GameObject("Tower").AddComponent<BuildingEntity>();
+            (tower.buildingLvl, tower.buildingBounty) = (8, 40);
+            tower.transform.parent = block.transform;
+            int blockBounty = block.TotalBlockBounty();
+            block.PopulateBlock();
+            Assert.Equal(blockBounty + 40, block.TotalBlockBounty());
+            Assert.Same(tower, block.FindEatableBuilding(centre, 8));
             BuildingEntity nearest = block.buildingsLvl1.OrderBy(b => Vector3.Distance(centre, b.transform.position)).First();
             Assert.Same(nearest, block.FindEatableBuilding(centre, 1));
             nearest.targeted = true;

@@ -16,7 +16,7 @@ namespace Ixvavo
         {
             string[] values = parameter.Split(new[] { ',', ';' });
             string key = values[0];
-            float value = (float)System.Convert.ToDouble(values[1]);
+            float value = (float)System.Convert.ToDouble(values[1], System.Globalization.CultureInfo.InvariantCulture);
             Debug.Log(key + " " + value);
             foreach(var item in animators)
                 item.SetFloat(key, value);

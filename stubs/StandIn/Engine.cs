@@ -388,6 +388,10 @@ namespace StandIn
                 if (c is MonoBehaviour b)
                 {
                     Disable(b);
+                    if (b.awoken)
+                    {
+                        Send(b, "OnDestroy");
+                    }
                     StopCoroutines(b);
                     invokes.RemoveAll(i => ReferenceEquals(i.owner, b));
                 }
@@ -404,14 +408,19 @@ namespace StandIn
         {
             go.destroyed = true;
             objects.Remove(go);
-            foreach (Component c in go.components)
+            foreach (Component c in go.components.ToArray())
             {
-                c.destroyed = true;
                 if (c is MonoBehaviour b)
                 {
+                    // As in Unity, only behaviours that woke hear OnDestroy.
+                    if (b.awoken)
+                    {
+                        Send(b, "OnDestroy");
+                    }
                     StopCoroutines(b);
                     invokes.RemoveAll(i => ReferenceEquals(i.owner, b));
                 }
+                c.destroyed = true;
             }
             foreach (Transform child in go.transform.children)
             {

@@ -243,6 +243,8 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(routine);
 
+        public void StopAllCoroutines() => Engine.StopCoroutines(this);
+
         // Calls the method of that name (private ones and base classes' too) after time seconds.
         public void Invoke(string methodName, float time) => Engine.AddInvoke(this, methodName, time);
 

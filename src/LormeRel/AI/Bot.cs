@@ -256,8 +256,8 @@ namespace LormeRel.AI
 
         public override void ResetEntity()
         {
-            // ResetEntity raises eatTrigger without clearing it, so a pending EatTrigger2 from the
-            // last round is dropped first.
+            // ResetEntity raises eatTrigger, so a pending EatTrigger2 from the last round is
+            // dropped first.
             eatTrigger -= EatTrigger2;
             base.ResetEntity();
 

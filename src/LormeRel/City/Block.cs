@@ -46,8 +46,7 @@ namespace LormeRel.City
 
         private void SortBuildingEntity(BuildingEntity entity)
         {
-            // Level 8 and out-of-range levels are left out of every list, so buildingsLvl8 stays
-            // empty after PopulateBlock.
+            // Out-of-range levels are left out of every list.
             switch (entity.buildingLvl)
             {
                 case 1:
@@ -70,6 +69,9 @@ namespace LormeRel.City
                     break;
                 case 7:
                     buildingsLvl7.Add(entity);
+                    break;
+                case 8:
+                    buildingsLvl8.Add(entity);
                     break;
                 default:
                     break;
@@ -100,9 +102,6 @@ namespace LormeRel.City
             return new Vector3(transform.position.x + outerBounds.bounds.size.x / 2, transform.position.y, transform.position.z - outerBounds.bounds.size.z / 2);
         }
 
-        /// <summary>
-        /// Skips buildingsLvl8, so any building placed there by hand is left out of the total.
-        /// </summary>
         public int TotalBlockBounty()
         {
             int totalBounty = 0;
@@ -140,6 +139,11 @@ namespace LormeRel.City
             for (int i = 0; i < buildingsLvl7.Count; i++)
             {
                 totalBounty += buildingsLvl7[i].buildingBounty;
+            }
+
+            for (int i = 0; i < buildingsLvl8.Count; i++)
+            {
+                totalBounty += buildingsLvl8[i].buildingBounty;
             }
 
             return totalBounty;

@@ -67,8 +67,8 @@ namespace LormeRel.City
                     gettingEaten = StartCoroutine(HoldAndEat(gameplayEntity.eatPoints[Random.Range(0, gameplayEntity.eatPoints.Count)]));
                 }
 
-                // This subscription is never removed here, so the same eater's trigger keeps
-                // calling TriggerEat after a respawn.
+                // The eater clears its trigger once it fires; ForceEat drops this subscription
+                // when the hold is cut short.
                 gameplayEntity.eatTrigger += TriggerEat;
             }
             else
@@ -193,12 +193,13 @@ namespace LormeRel.City
         }
 
         /// <summary>
-        /// Hides the object and stops whichever eat coroutine is running. getEaten is reset so the
-        /// next hold starts out waiting.
+        /// Hides the object and stops whichever eat coroutine is running. getEaten is reset and the
+        /// eater's trigger let go, so the next hold starts out waiting.
         /// </summary>
         void ForceEat()
         {
             ToggleRenderers(false);
+            eatenBy.eatTrigger -= TriggerEat;
             if (gettingEaten != null)
             {
                 StopCoroutine(gettingEaten);

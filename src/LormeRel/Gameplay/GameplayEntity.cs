@@ -59,7 +59,7 @@ namespace LormeRel.Gameplay
         private float invincibilityDuration;
         private GameplayEntity eatenByEntity;
         /// <summary>
-        /// Fires once and is then cleared, except in ResetEntity, which raises it without clearing.
+        /// Fires once and is then cleared.
         /// </summary>
         public event EatTrigger eatTrigger; 
 
@@ -94,10 +94,9 @@ namespace LormeRel.Gameplay
         //modify speed with powerup
         public void ModifySpeed(float modifier, float duration)
         {
-            // The modifier is stored so ResetSpeed can divide it back out; a second boost before
-            // reset overwrites it, so only the last modifier is undone.
-            speedModifier = modifier;
-            speed *= speedModifier;
+            // The modifiers are multiplied together so ResetSpeed divides every boost back out.
+            speedModifier *= modifier;
+            speed *= modifier;
             speedBoostDuration = duration;
             PowerupEffectManager.instance.PlayEffect(GameplayManager.Powerups.SPEED, this);
         }
@@ -134,7 +133,7 @@ namespace LormeRel.Gameplay
         {
             expMultiplier = 2;
             // Invoke calls by name, so renaming ResetEatBoost silently breaks the reset; OnDisable
-            // cancels it, which can leave the multiplier at 2.
+            // cancels it, and ResetEntity then puts the multiplier back.
             Invoke("ResetEatBoost", duration);
         }
 
@@ -370,7 +369,7 @@ namespace LormeRel.Gameplay
 
             ent.Eaten(this);
 
-            animator.SetTrigger("Eat");
+            TriggerEat();
         }
 
         //base eat building
@@ -467,6 +466,8 @@ namespace LormeRel.Gameplay
             getEaten = false;
             canBeEaten = true;
             speed = initSpeed;
+            speedModifier = 1f;
+            expMultiplier = 1;
 
             currentLevel = 1;
             currentExp = 0;
@@ -488,8 +489,9 @@ namespace LormeRel.Gameplay
                 entityColliders[i].enabled = true;
             }
 
-            // Raised without clearing, so a pending death marker spawn may fire here.
+            // A pending death marker spawn fires here, once.
             if(eatTrigger != null) { eatTrigger(); }
+            eatTrigger = null;
         }
 
         //base eaten function
