@@ -388,12 +388,7 @@ namespace StandIn
                 if (c is MonoBehaviour b)
                 {
                     Disable(b);
-                    if (b.awoken)
-                    {
-                        Send(b, "OnDestroy");
-                    }
-                    StopCoroutines(b);
-                    invokes.RemoveAll(i => ReferenceEquals(i.owner, b));
+                    EndBehaviour(b);
                 }
                 c.gameObject.components.Remove(c);
                 c.destroyed = true;
@@ -412,13 +407,7 @@ namespace StandIn
             {
                 if (c is MonoBehaviour b)
                 {
-                    // As in Unity, only behaviours that woke hear OnDestroy.
-                    if (b.awoken)
-                    {
-                        Send(b, "OnDestroy");
-                    }
-                    StopCoroutines(b);
-                    invokes.RemoveAll(i => ReferenceEquals(i.owner, b));
+                    EndBehaviour(b);
                 }
                 c.destroyed = true;
             }
@@ -426,6 +415,17 @@ namespace StandIn
             {
                 MarkDestroyed(child.gameObject);
             }
+        }
+
+        // OnDestroy (as in Unity, only to behaviours that woke), then no more coroutines or invokes.
+        static void EndBehaviour(MonoBehaviour b)
+        {
+            if (b.awoken)
+            {
+                Send(b, "OnDestroy");
+            }
+            StopCoroutines(b);
+            invokes.RemoveAll(i => ReferenceEquals(i.owner, b));
         }
 
         // ---- Invoke ----
