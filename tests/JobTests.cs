@@ -463,9 +463,10 @@ namespace Game.Tests
             Assert.True(bodies[1].activeSelf && !bodies[0].activeSelf);
 
             // On a device whose numbers take a decimal comma too.
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
             System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             f.Run("tap SetFloatButton");
-            System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+            System.Globalization.CultureInfo.CurrentCulture = culture;
             f.Run("tap SetIntButton", "tap SetBoolButton", "tap SetTriggerButton", "tap SwapVisibilityButton");
             Animator animator = bodies[2].GetComponent<Animator>();
             Assert.Equal(0.5f, animator.GetFloat("Motion"));
