@@ -143,7 +143,7 @@ public class SaveManager : MonoBehaviour
         Save();
     }
 
-    public int GetFreeInvisbilityCount()
+    public int GetFreeInvisibilityCount()
     {
         return saveData.freeInvisibilityCount;
     }

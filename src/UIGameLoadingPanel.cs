@@ -38,7 +38,7 @@ public class UIGameLoadingPanel : MonoBehaviour
         {
             invincibilityButton.gameObject.SetActive(true);
             //Next, we check for the powerups, starting with the invisibility
-            if (SaveManager.instance.GetFreeInvisbilityCount() > 0)
+            if (SaveManager.instance.GetFreeInvisibilityCount() > 0)
             {
                 invincibilityPowerup.FreePowerUp();
                 // Free counts are set to 0, not decreased by one, so one use clears all the saved

@@ -119,7 +119,7 @@ namespace Game.Tests
             Assert.False(f.Scene.speedPowerup.interactable);
             Assert.False(f.Scene.invincibilityPowerup.interactable);
             Assert.True(f.Scene.sizePowerup.interactable);
-            Assert.Equal(0, Save.GetFreeBoostSpeedCount() + Save.GetFreeInvisbilityCount());
+            Assert.Equal(0, Save.GetFreeBoostSpeedCount() + Save.GetFreeInvisibilityCount());
 
             f.Run("tap BackButton", "wait 0.5", "tap PlayButton", "wait 0.5");
             Assert.Equal(speed, player.speed);
@@ -336,7 +336,7 @@ namespace Game.Tests
             f.WaitFor(AppState.GameOver, 10);
             f.Run("wait 0.2");
             Assert.Null(f.Text("ChestText"));
-            Assert.Equal(1, Save.GetFreeBoostSpeedCount() + Save.GetFreeBoostSizeCount() + Save.GetFreeInvisbilityCount());
+            Assert.Equal(1, Save.GetFreeBoostSpeedCount() + Save.GetFreeBoostSizeCount() + Save.GetFreeInvisibilityCount());
         }
 
         [Fact]

@@ -356,11 +356,11 @@ namespace Game.Tests
             f.Run("tap BackButton", "wait 0.5", "tap SoloButton", "tap PlayButton", "wait 0.5");
             Assert.False(f.Scene.invincibilityPowerup.gameObject.activeSelf);
             Assert.True(player.canBeEaten);
-            Assert.Equal(1, SaveManager.instance.GetFreeInvisbilityCount());
+            Assert.Equal(1, SaveManager.instance.GetFreeInvisibilityCount());
             f.Run("tap BackButton", "wait 0.5", "tap ClassicButton", "tap PlayButton", "wait 0.5");
             Assert.True(f.Scene.invincibilityPowerup.gameObject.activeSelf);
             Assert.False(player.canBeEaten);
-            Assert.Equal(0, SaveManager.instance.GetFreeInvisbilityCount());
+            Assert.Equal(0, SaveManager.instance.GetFreeInvisibilityCount());
         }
 
         [Fact]
