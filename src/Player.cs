@@ -302,16 +302,16 @@ public class Player : GameplayEntity
 		protected override void Eaten(GameplayEntity gameplayEntity)
 		{
 			deaths++;
-			// EatTrigger2 is attached before base.Eaten and runs when the base class raises
+			// OnSwallowed is attached before base.Eaten and runs when the base class raises
 			// eatTrigger.
-			eatTrigger += EatTrigger2;
+			eatTrigger += OnSwallowed;
 
 			base.Eaten(gameplayEntity);
-			// The camera follows the eater until EatTrigger2 points it back at the player.
+			// The camera follows the eater until OnSwallowed points it back at the player.
 			smoothFollow.target = gameplayEntity.transform;			
 		}
 
-		void EatTrigger2()
+		void OnSwallowed()
 		{
 			smokeEffect.Play();
 			for (int i = 0; i < entityColliders.Count; i++)

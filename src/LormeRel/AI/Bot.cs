@@ -207,13 +207,13 @@ namespace LormeRel.AI
             active = false;
             targetEntity = null;
             ReleaseTarget();
-            // Removed first so a bot eaten twice before the trigger fires still runs EatTrigger2
+            // Removed first so a bot eaten twice before the trigger fires still runs OnSwallowed
             // once.
-            eatTrigger -= EatTrigger2;
-            eatTrigger += EatTrigger2;
+            eatTrigger -= OnSwallowed;
+            eatTrigger += OnSwallowed;
         }
 
-        void EatTrigger2()
+        void OnSwallowed()
         {
             for (int i = 0; i < faceRenderers.Count; i++)
             {
@@ -256,9 +256,9 @@ namespace LormeRel.AI
 
         public override void ResetEntity()
         {
-            // ResetEntity raises eatTrigger, so a pending EatTrigger2 from the last round is
+            // ResetEntity raises eatTrigger, so a pending OnSwallowed from the last round is
             // dropped first.
-            eatTrigger -= EatTrigger2;
+            eatTrigger -= OnSwallowed;
             base.ResetEntity();
 
             targetEntity = null;
