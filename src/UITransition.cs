@@ -110,7 +110,7 @@ public class UITransition : MonoBehaviour
             // between two of its own states shows it at once.
             if (!CheckListOfStates(previousState))
             {
-                StartCoroutine(ienEnumFadeIn());
+                StartCoroutine(FadeIn());
             }
             else
             {
@@ -127,7 +127,7 @@ public class UITransition : MonoBehaviour
         }
     }
 
-    IEnumerator ienEnumFadeIn()
+    IEnumerator FadeIn()
     {
         yield return new WaitForSeconds(delayStart);
         while (myCanvas.alpha < 1)
@@ -160,11 +160,11 @@ public class UITransition : MonoBehaviour
         // it will ignore in between transitions until the exception state finishes
         if (!CheckListOfStates(previousState) || !CheckListOfStates(StateManager.instance.currentState))
         {
-            StartCoroutine(ienEnumFadeOut());
+            StartCoroutine(FadeOut());
         }
     }
 
-    IEnumerator ienEnumFadeOut()
+    IEnumerator FadeOut()
     {
         while (myCanvas.alpha > 0)
         {
