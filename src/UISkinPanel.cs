@@ -67,21 +67,21 @@ public class UISkinPanel : MonoBehaviour
             switch (SkinList[i].catergory)
             {
                 case "Basic":
-                    GameObject skinButtonBasic = Instantiate(skinButtonPrefab, gulpieBasicPanel.gameObject.transform) as GameObject;
+                    GameObject skinButtonBasic = Instantiate(skinButtonPrefab, gulpieBasicPanel.gameObject.transform);
                     skinButtonBasic.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
                     skinButtonBasic.GetComponent<UISkinButton>().InitButton(SkinList[i], SkinManager.SkinType.GULPIE, this);
                     gulpieBasicCount++;
                     break;
 
                 case "Animal":
-                    GameObject skinButtonAnimal = Instantiate(skinButtonPrefab, gulpieAnimalPanel.gameObject.transform) as GameObject;
+                    GameObject skinButtonAnimal = Instantiate(skinButtonPrefab, gulpieAnimalPanel.gameObject.transform);
                     skinButtonAnimal.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
                     skinButtonAnimal.GetComponent<UISkinButton>().InitButton(SkinList[i], SkinManager.SkinType.GULPIE, this);
                     gulpieAnimalCount++;
                     break;
 
                 case "Region":
-                    GameObject skinButtonCountry = Instantiate(skinButtonPrefab, gulpieCountryPanel.gameObject.transform) as GameObject;
+                    GameObject skinButtonCountry = Instantiate(skinButtonPrefab, gulpieCountryPanel.gameObject.transform);
                     skinButtonCountry.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
                     skinButtonCountry.GetComponent<UISkinButton>().InitButton(SkinList[i], SkinManager.SkinType.GULPIE, this);
                     gulpieCountryCount++;
@@ -150,14 +150,14 @@ public class UISkinPanel : MonoBehaviour
             switch (SkinList[i].catergory)
             {
                 case "Dino":
-                    GameObject skinButtonBasic = Instantiate(skinButtonPrefab, dinoBasicPanel.gameObject.transform) as GameObject;
+                    GameObject skinButtonBasic = Instantiate(skinButtonPrefab, dinoBasicPanel.gameObject.transform);
                     skinButtonBasic.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
                     skinButtonBasic.GetComponent<UISkinButton>().InitButton(SkinList[i], SkinManager.SkinType.DINO, this);
                     dinoBasicCount++;
                     break;
 
                 case "Rare Dino":
-                    GameObject skinButtonAnimal = Instantiate(skinButtonPrefab, dinoRarePanel.gameObject.transform) as GameObject;
+                    GameObject skinButtonAnimal = Instantiate(skinButtonPrefab, dinoRarePanel.gameObject.transform);
                     skinButtonAnimal.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
                     skinButtonAnimal.GetComponent<UISkinButton>().InitButton(SkinList[i], SkinManager.SkinType.DINO, this);
                     dinoRareCount++;

@@ -373,7 +373,7 @@ namespace LormeRel.Gameplay
             }
 
             // If not, instantiate a new one
-            UIPointer assignedPointer = Instantiate<GameObject>(uiPointerPrefab, pointerCanvas.transform).GetComponent<UIPointer>();
+            UIPointer assignedPointer = Instantiate(uiPointerPrefab, pointerCanvas.transform).GetComponent<UIPointer>();
             uiPointers.Add(assignedPointer);
             assignedPointer.InitPointer(botToPointAt);
         }
@@ -392,7 +392,7 @@ namespace LormeRel.Gameplay
             }
 
             // If not, instantiate a new one
-            UIPointer assignedPointer = Instantiate<GameObject>(powerupUIPointerPrefab, pointerCanvas.transform).GetComponent<UIPointer>();
+            UIPointer assignedPointer = Instantiate(powerupUIPointerPrefab, pointerCanvas.transform).GetComponent<UIPointer>();
             powerupUIPointers.Add(assignedPointer);
             assignedPointer.InitPointer(vehicleEntity);
         }
@@ -437,7 +437,7 @@ namespace LormeRel.Gameplay
             {
                 if (SaveManager.instance.GetSessionCount() >= summonerLevels[i])
                 {
-                    return (float)i / (float)summonerLevels.Count;
+                    return (float)i / summonerLevels.Count;
                 }
             }
 
@@ -460,7 +460,7 @@ namespace LormeRel.Gameplay
         {
             UIReference.instance.UpdateRanking(entitiesInPlay);
             // Share of the current level's XP earned, from 0 to 1.
-            UIReference.instance.UpdateXpBar((float)(player.currentExp - player.lastLevelExp) / (float)player.levelExp);
+            UIReference.instance.UpdateXpBar((float)(player.currentExp - player.lastLevelExp) / player.levelExp);
             // Reschedules itself each second until CancelInvoke stops it.
             Invoke("UpdateBattleModeProgress", 1.0f);
         }
@@ -489,14 +489,14 @@ namespace LormeRel.Gameplay
         private void UpdateClassicModeProgress()
         {
             UIReference.instance.UpdateRanking(entitiesInPlay);
-            UIReference.instance.UpdateXpBar((float)(player.currentExp - player.lastLevelExp) / (float)player.levelExp);
+            UIReference.instance.UpdateXpBar((float)(player.currentExp - player.lastLevelExp) / player.levelExp);
             Invoke("UpdateClassicModeProgress", 1.0f);
         }
 
         private void UpdateSoloModeProgress()
         {
             // Share of the whole city's bounty eaten, from 0 to 1.
-            UIReference.instance.UpdateSoloModeProgress((float)player.currentExp / (float)totalCityBounty);
+            UIReference.instance.UpdateSoloModeProgress((float)player.currentExp / totalCityBounty);
             Invoke("UpdateSoloModeProgress", 1.0f);
         }
 
@@ -528,12 +528,12 @@ namespace LormeRel.Gameplay
         /// </summary>
         public float GetSoloCompletion()
         {
-            float currentCompletion = (float)player.currentExp / (float)totalCityBounty * 100.0f;
+            float currentCompletion = (float)player.currentExp / totalCityBounty * 100.0f;
             if (currentCompletion > SaveManager.instance.GetHighScore())
             {
                 SaveManager.instance.SetHighScore(currentCompletion);
             }
-            return (float)player.currentExp / (float)totalCityBounty * 100.0f;
+            return (float)player.currentExp / totalCityBounty * 100.0f;
         }
 
         #endregion

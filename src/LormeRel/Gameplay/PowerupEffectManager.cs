@@ -45,7 +45,7 @@ namespace LormeRel.Gameplay
                     }
 
                     // Spawned with no parent, so it lives at scene root and survives its target.
-                    PowerupEffect speedEffect = Instantiate<GameObject>(speedBoostEffectPrefab).GetComponent<PowerupEffect>();
+                    PowerupEffect speedEffect = Instantiate(speedBoostEffectPrefab).GetComponent<PowerupEffect>();
                     speedEffect.UseEffect(effectTarget);
                     speedBoostEffects.Add(speedEffect);
                     break;
@@ -59,7 +59,7 @@ namespace LormeRel.Gameplay
                         }
                     }
 
-                    PowerupEffect invincibilityEffect = Instantiate<GameObject>(invincibilityEffectPrefab).GetComponent<PowerupEffect>();
+                    PowerupEffect invincibilityEffect = Instantiate(invincibilityEffectPrefab).GetComponent<PowerupEffect>();
                     invincibilityEffect.UseEffect(effectTarget);
                     invincibilityEffects.Add(invincibilityEffect);
                     break;
