@@ -61,8 +61,7 @@ public class GetCountryCode : MonoBehaviour
         {
             // Skips "countryCode" and the closing quote and colon, then takes the two-letter code.
             int indexOfTag = result.IndexOf("countryCode") + 14;
-            string newCountryCode = result.Substring(indexOfTag, 2);
-            countryCode = newCountryCode;
+            countryCode = result.Substring(indexOfTag, 2);
         }
 
         // Set even when the code is missing, so callers can tell the lookup finished. It stays

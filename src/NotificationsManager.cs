@@ -41,14 +41,11 @@ public class NotificationsManager : MonoBehaviour
                 SaveManager.instance.SetNextNotificationTime(DateTime.UtcNow.ToString());
                 // Parsing the string instead of returning UtcNow drops the sub-second part, so the
                 // result equals what was just saved. Both sides use the device culture.
-                DateTime nextNotificationTime = DateTime.Parse(DateTime.UtcNow.ToString());
-
-                return nextNotificationTime;            
+                return DateTime.Parse(DateTime.UtcNow.ToString());
             }
             else
             {
-                DateTime nextNotificationTime = DateTime.Parse(nextNotString);
-                return nextNotificationTime;          
+                return DateTime.Parse(nextNotString);
             }
         }
 

@@ -19,15 +19,9 @@ public class ToggleSwitch : MonoBehaviour
     /// </summary>
     public void changeToggler (bool value)
     {
-        bool result = true;
-
         if (value == true)
         {
-            if (value == result)
-            {
-                toggleImageComponent.sprite = toggleOn;
-            }
-            
+            toggleImageComponent.sprite = toggleOn;
         } else
         {
             toggleImageComponent.sprite = toggleOff;

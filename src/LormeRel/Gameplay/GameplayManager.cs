@@ -533,7 +533,7 @@ namespace LormeRel.Gameplay
             {
                 SaveManager.instance.SetHighScore(currentCompletion);
             }
-            return (float)player.currentExp / totalCityBounty * 100.0f;
+            return currentCompletion;
         }
 
         #endregion
