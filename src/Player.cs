@@ -205,16 +205,16 @@ public class Player : GameplayEntity
 				{
 					// Values run 0 to 14: FirstKill1 and FirstKill2 each 5 in 15, ShutDown1 2 in
 					// 15, ShutDown2 3 in 15.
-					int rand1 = UnityEngine.Random.Range(0, 15);
-					if(rand1 < 5)
+					int roll = UnityEngine.Random.Range(0, 15);
+					if(roll < 5)
 					{
 						AudioManager.instance.PlaySFX("FirstKill1");
 					}
-					else if(rand1 >= 5 && rand1 < 10)
+					else if(roll >= 5 && roll < 10)
 					{	
 						AudioManager.instance.PlaySFX("FirstKill2");
 					}
-					else if(rand1 >= 10 && rand1 < 12)
+					else if(roll >= 10 && roll < 12)
 					{
 						AudioManager.instance.PlaySFX("ShutDown1");
 					}

@@ -9,9 +9,9 @@ public class StateDecision : MonoBehaviour {
     public void RunDecision() {
         // Every entry is checked against the live current state, so a change made by one entry can
         // make a later entry in the same pass match too.
-        foreach (decide pickIt in decisions) {
-            if (pickIt.checkState == StateManager.instance.currentState) {
-                StateManager.instance.ChangeState(pickIt.gotoState);
+        foreach (decide decision in decisions) {
+            if (decision.checkState == StateManager.instance.currentState) {
+                StateManager.instance.ChangeState(decision.gotoState);
             }
         }
     }

@@ -73,11 +73,11 @@ public class UICompletionProgress : MonoBehaviour
             elapsedTime += Time.deltaTime * riseSpeed;
 
             // The curve should end at 1 for the bar to settle exactly on the target.
-            float c = fillTarget * curve.Evaluate(elapsedTime);
-            float y = labelTarget * curve.Evaluate(elapsedTime);
+            float fill = fillTarget * curve.Evaluate(elapsedTime);
+            float labelY = labelTarget * curve.Evaluate(elapsedTime);
 
-            fillBar.fillAmount = c;
-            userProgress.anchoredPosition = new Vector2(userProgress.anchoredPosition.x, y);
+            fillBar.fillAmount = fill;
+            userProgress.anchoredPosition = new Vector2(userProgress.anchoredPosition.x, labelY);
             percentText.text = string.Format("{0:0%}", fillBar.fillAmount);
             verbiageText.text = "You ate " + string.Format("{0:0%}", fillBar.fillAmount)
                 + " of the city";

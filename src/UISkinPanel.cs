@@ -61,34 +61,34 @@ public class UISkinPanel : MonoBehaviour
 
         // Category strings must match these cases exactly; any other category is logged and gets
         // no button.
-        List<SkinManager.Skin> SkinList = SkinManager.instance.gulpieSkins;
-        for (int i = 0; i < SkinList.Count; i++)
+        List<SkinManager.Skin> skinList = SkinManager.instance.gulpieSkins;
+        for (int i = 0; i < skinList.Count; i++)
         {
-            switch (SkinList[i].catergory)
+            switch (skinList[i].catergory)
             {
                 case "Basic":
                     GameObject skinButtonBasic = Instantiate(skinButtonPrefab, gulpieBasicPanel.gameObject.transform);
                     skinButtonBasic.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
-                    skinButtonBasic.GetComponent<UISkinButton>().InitButton(SkinList[i], SkinManager.SkinType.GULPIE, this);
+                    skinButtonBasic.GetComponent<UISkinButton>().InitButton(skinList[i], SkinManager.SkinType.GULPIE, this);
                     gulpieBasicCount++;
                     break;
 
                 case "Animal":
                     GameObject skinButtonAnimal = Instantiate(skinButtonPrefab, gulpieAnimalPanel.gameObject.transform);
                     skinButtonAnimal.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
-                    skinButtonAnimal.GetComponent<UISkinButton>().InitButton(SkinList[i], SkinManager.SkinType.GULPIE, this);
+                    skinButtonAnimal.GetComponent<UISkinButton>().InitButton(skinList[i], SkinManager.SkinType.GULPIE, this);
                     gulpieAnimalCount++;
                     break;
 
                 case "Region":
                     GameObject skinButtonCountry = Instantiate(skinButtonPrefab, gulpieCountryPanel.gameObject.transform);
                     skinButtonCountry.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
-                    skinButtonCountry.GetComponent<UISkinButton>().InitButton(SkinList[i], SkinManager.SkinType.GULPIE, this);
+                    skinButtonCountry.GetComponent<UISkinButton>().InitButton(skinList[i], SkinManager.SkinType.GULPIE, this);
                     gulpieCountryCount++;
                     break;
 
                 default:
-                    Debug.Log("Skin Catergory does not exist: " + SkinList[i].catergory );
+                    Debug.Log("Skin Catergory does not exist: " + skinList[i].catergory );
                     break;
             }
         }
@@ -144,27 +144,27 @@ public class UISkinPanel : MonoBehaviour
 
         // Dino sections continue from the same currentY, so they always sit below the gulpie
         // sections.
-        SkinList = SkinManager.instance.dinoSkins;
-        for (int i = 0; i < SkinList.Count; i++)
+        skinList = SkinManager.instance.dinoSkins;
+        for (int i = 0; i < skinList.Count; i++)
         {
-            switch (SkinList[i].catergory)
+            switch (skinList[i].catergory)
             {
                 case "Dino":
-                    GameObject skinButtonBasic = Instantiate(skinButtonPrefab, dinoBasicPanel.gameObject.transform);
-                    skinButtonBasic.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
-                    skinButtonBasic.GetComponent<UISkinButton>().InitButton(SkinList[i], SkinManager.SkinType.DINO, this);
+                    GameObject skinButtonDino = Instantiate(skinButtonPrefab, dinoBasicPanel.gameObject.transform);
+                    skinButtonDino.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
+                    skinButtonDino.GetComponent<UISkinButton>().InitButton(skinList[i], SkinManager.SkinType.DINO, this);
                     dinoBasicCount++;
                     break;
 
                 case "Rare Dino":
-                    GameObject skinButtonAnimal = Instantiate(skinButtonPrefab, dinoRarePanel.gameObject.transform);
-                    skinButtonAnimal.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
-                    skinButtonAnimal.GetComponent<UISkinButton>().InitButton(SkinList[i], SkinManager.SkinType.DINO, this);
+                    GameObject skinButtonRareDino = Instantiate(skinButtonPrefab, dinoRarePanel.gameObject.transform);
+                    skinButtonRareDino.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
+                    skinButtonRareDino.GetComponent<UISkinButton>().InitButton(skinList[i], SkinManager.SkinType.DINO, this);
                     dinoRareCount++;
                     break;
 
                 default:
-                    Debug.Log("Skin Catergory does not exist: " + SkinList[i].catergory + " For skin: " + SkinList[i].skinName);
+                    Debug.Log("Skin Catergory does not exist: " + skinList[i].catergory + " For skin: " + skinList[i].skinName);
                     break;
             }
         }

@@ -63,11 +63,11 @@ namespace LormeRel.City
             maxXbounds = (cityBlockSize * (cityLength - 1)) / 2;
             maxZBounds = (cityBlockSize * (cityWidth - 1)) / 2;
 
-            for (int i = 0; i < cityLength; i++)
+            for (int column = 0; column < cityLength; column++)
             {
                 // Z is reset for every column. X advances only after a full column is built.
                 workingZ = -(cityBlockSize * cityWidth) / 2;
-                for (int x = 0; x < cityWidth; x++)
+                for (int row = 0; row < cityWidth; row++)
                 {
                     GameObject newBlock = Instantiate(blockPrefabs[Random.Range(0, blockPrefabs.Count)]);
                     newBlock.transform.position = new Vector3(startingX, 0, workingZ);
@@ -89,7 +89,7 @@ namespace LormeRel.City
 
                     // With integer division, for example 4 / 2 = 2, the spawn point is the
                     // bottom-left corner of the block at column 2, row 2.
-                    if (i == cityLength / 2 && x == cityWidth / 2)
+                    if (column == cityLength / 2 && row == cityWidth / 2)
                     {
                         spawnPointParent.position = block.GetBottomLeftCorner();
                     }
@@ -97,7 +97,7 @@ namespace LormeRel.City
                     // Only one corner branch runs per block. In a single-row or single-column
                     // grid, the block that shares two corners gets only the first matching corner
                     // piece.
-                    if (i == 0 && x == 0)
+                    if (column == 0 && row == 0)
                     {
                         GameObject endingCorner = Instantiate(endPieceCorner);
                         endingCorner.transform.position = block.GetBottomLeftCorner();
@@ -105,7 +105,7 @@ namespace LormeRel.City
                         endingCorner.transform.parent = block.transform;
 
                     }
-                    else if (i == 0 && x == cityWidth - 1)
+                    else if (column == 0 && row == cityWidth - 1)
                     {
                         GameObject endingCorner = Instantiate(endPieceCorner);
                         endingCorner.transform.position = block.GetTopLeftCorner();
@@ -113,14 +113,14 @@ namespace LormeRel.City
                         endingCorner.transform.parent = block.transform;
 
                     }
-                    else if (i == cityLength - 1 && x == 0)
+                    else if (column == cityLength - 1 && row == 0)
                     {
                         GameObject endingCorner = Instantiate(endPieceCorner);
                         endingCorner.transform.position = block.GetBottomRightCorner();
                         endingCorner.transform.parent = block.transform;
 
                     }
-                    else if (i == cityLength - 1 && x == cityWidth - 1)
+                    else if (column == cityLength - 1 && row == cityWidth - 1)
                     {
                         GameObject endingCorner = Instantiate(endPieceCorner);
                         endingCorner.transform.position = block.GetTopRightCorner();
@@ -131,21 +131,21 @@ namespace LormeRel.City
                     // Edge pieces go on every outer block, including the corners, alongside any
                     // corner piece. The pieces are parented to the block so ClearCity removes them
                     // with it.
-                    if (i == 0)
+                    if (column == 0)
                     {
                         GameObject endingPieceLeft = Instantiate(endPiece);
                         endingPieceLeft.transform.position = block.GetTopLeftCorner();
                         endingPieceLeft.transform.Rotate(new Vector3(0, 90, 0), Space.World);
                         endingPieceLeft.transform.parent = block.transform;
                     }
-                    if (x == 0)
+                    if (row == 0)
                     {
                         GameObject endingPiece = Instantiate(endPiece);
                         endingPiece.transform.position = block.GetBottomLeftCorner();
                         endingPiece.transform.parent = block.transform;
                     }
 
-                    if (i == cityLength - 1)
+                    if (column == cityLength - 1)
                     {
                         GameObject endingPiece = Instantiate(endPiece);
                         endingPiece.transform.position = block.GetBottomRightCorner();
@@ -153,7 +153,7 @@ namespace LormeRel.City
                         endingPiece.transform.parent = block.transform;
                     }
 
-                    if (x == cityWidth - 1)
+                    if (row == cityWidth - 1)
                     {
                         GameObject endingPiece = Instantiate(endPiece);
                         endingPiece.transform.position = block.GetTopRightCorner();

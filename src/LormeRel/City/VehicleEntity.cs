@@ -71,8 +71,8 @@ namespace LormeRel.City
         /// </summary>
         IEnumerator FollowPath()
         {
-            Vector3 dirCal = targetNode.position - transform.position;
-            Quaternion lookRot = Quaternion.LookRotation(dirCal, Vector3.up);
+            Vector3 direction = targetNode.position - transform.position;
+            Quaternion lookRot = Quaternion.LookRotation(direction, Vector3.up);
             while (true)
             {
                 transform.position = Vector3.MoveTowards(transform.position, targetNode.position, speed * Time.deltaTime);
@@ -87,8 +87,8 @@ namespace LormeRel.City
                         currentNode = 0;
                     }
                     targetNode = pathNodes[currentNode];
-                    dirCal = targetNode.position - transform.position;
-                    lookRot = Quaternion.LookRotation(dirCal, Vector3.up);
+                    direction = targetNode.position - transform.position;
+                    lookRot = Quaternion.LookRotation(direction, Vector3.up);
                 }
                 yield return null;
             }
