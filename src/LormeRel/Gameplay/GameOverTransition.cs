@@ -15,7 +15,7 @@ namespace LormeRel.Gameplay
         {
             SaveManager.instance.SetSessionsCount(1);
 
-            switch (LormeRel.Gameplay.GameplayManager.instance.gameMode)
+            switch (GameplayManager.instance.gameMode)
             {
                 case GameMode.Battle:
                     StateManager.instance.ChangeState(AppState.GameSummaryBattle);

@@ -105,7 +105,7 @@ namespace LormeRel.Gameplay
         protected void ResetSpeed()
         {
             // Dividing by a zero modifier would leave speed infinite or NaN.
-            speed /= (speedModifier);
+            speed /= speedModifier;
             speedModifier = 1.0f;
 
             for (int i = 0; i < powerupEffects.Count; i++) {
@@ -256,26 +256,26 @@ namespace LormeRel.Gameplay
             float startTime = Time.time;
             float percent = 0f;
 
-            Vector3 startingScale = this.transform.localScale;
-            Vector3 startingPos = this.transform.position;
+            Vector3 startingScale = transform.localScale;
+            Vector3 startingPos = transform.position;
 
             // An empty eatPoints list divides by zero here.
             float timeStep = 0.5f / eatPoints.Count;
-            Vector3 scaleStep = (this.transform.localScale) / eatPoints.Count;
+            Vector3 scaleStep = transform.localScale / eatPoints.Count;
 
             // Stops one short because each hop moves toward the next point, i + 1.
             for(int i = 0; i < eatPoints.Count-1; i++) {
                 startTime = Time.time;
                 percent = 0f;
-                startingScale = this.transform.localScale;
-                startingPos = this.transform.position;
+                startingScale = transform.localScale;
+                startingPos = transform.position;
                 Vector3 targetScale = scaleStep * (eatPoints.Count - 2);
-                this.transform.LookAt(eatPoints[i], this.transform.forward);
+                transform.LookAt(eatPoints[i], transform.forward);
 
                 while (percent < 1f) {
                     percent = (Time.time - startTime) / timeStep;
-                    this.transform.position = Vector3.Slerp(startingPos, eatPoints[(i + 1)].position, percent);
-                    this.transform.localScale = (Vector3.Lerp(startingScale, targetScale, percent));
+                    transform.position = Vector3.Slerp(startingPos, eatPoints[i + 1].position, percent);
+                    transform.localScale = Vector3.Lerp(startingScale, targetScale, percent);
                     yield return null;
                 }
             }
@@ -323,7 +323,7 @@ namespace LormeRel.Gameplay
         private void OnDisable()
         {
             // Stops every pending Invoke, including boost resets and the delayed eat trigger.
-            this.CancelInvoke();
+            CancelInvoke();
         }
 
         private void SpawnDeathMarker()
@@ -442,9 +442,9 @@ namespace LormeRel.Gameplay
         protected virtual void Respawn()
         {
             ResetAnimations();
-            this.transform.localScale = eatenScale;
-            this.transform.rotation = eatenRotation;
-            this.transform.position = new Vector3(transform.position.x, 0f, transform.position.z);
+            transform.localScale = eatenScale;
+            transform.rotation = eatenRotation;
+            transform.position = new Vector3(transform.position.x, 0f, transform.position.z);
             for(int i = 0; i < entityColliders.Count; i++) {
                 entityColliders[i].enabled = true;
             }
@@ -475,9 +475,9 @@ namespace LormeRel.Gameplay
             // expLevels index 0 is unused, so the level count is one less than the list size.
             maxLevel = GameplayManager.instance.expLevels.Count - 1;
 
-            this.transform.localScale = initScale;
+            transform.localScale = initScale;
             eatenScale = initScale;
-            this.transform.rotation = initRotation;
+            transform.rotation = initRotation;
             eatenBy = "";
 
             if (perspectiveCam != null) {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LormeRel.Gameplay;
 
 namespace LormeRel.Gameplay
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using LormeRel.Gameplay;
 
 namespace LormeRel.Gameplay
 {
