@@ -287,16 +287,16 @@ public class Player : GameplayEntity
 	}
 
 	#region Overwrite Methods
-		protected override void EatBuilding(BuildingEntity be)
+		protected override void EatBuilding(BuildingEntity building)
 		{
 			// Buildings at or below the player's level can be eaten; higher ones are ignored.
-			if(be.buildingLvl > currentLevel)
+			if(building.buildingLvl > currentLevel)
 			{
 				return;
 			}
 
-			base.EatBuilding(be);
-			UIReference.instance.DisplayXp(be.buildingBounty);
+			base.EatBuilding(building);
+			UIReference.instance.DisplayXp(building.buildingBounty);
 		}
 
 		protected override void Eaten(GameplayEntity gameplayEntity)

@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class ScalingCharacter : MonoBehaviour
 {
-    public UnityEngine.AnimationCurve curveScale = new AnimationCurve();
+    public AnimationCurve curveScale = new AnimationCurve();
     public float scaleIncrement = 4;
     public float speed = 1f;
     float offsetValue = 0;

@@ -373,10 +373,10 @@ namespace LormeRel.Gameplay
         }
 
         //base eat building
-        protected virtual void EatBuilding(BuildingEntity be)
+        protected virtual void EatBuilding(BuildingEntity building)
         {
             // Buildings up to and including the eater's level can be eaten.
-            if (be.buildingLvl > currentLevel) {
+            if (building.buildingLvl > currentLevel) {
                 return;
             }
 
@@ -384,11 +384,11 @@ namespace LormeRel.Gameplay
                 return;
             }
 
-            //call be consumed
-            be.Eaten(this);
+            //call building consumed
+            building.Eaten(this);
 
             // Eat boost doubles the bounty: a bounty of 3 gives 6 exp.
-            currentExp += (be.buildingBounty * expMultiplier);
+            currentExp += (building.buildingBounty * expMultiplier);
 
             //check levelup
             if (currentExp >= targetExp) {
